@@ -113,9 +113,11 @@ namespace SelbeRix.Facebook.Tests
         public void GetFriendsListAsksForInvitableFriendsOnlyWhenAsked()
         {
             FacebookUtils.LogIn(null);
-            FacebookUtils.GetFriendsList(true, Keep);
-            FacebookUtils.GetFriendsList(false, Keep);
+            string withInvitable = Output(() => FacebookUtils.GetFriendsList(true, Keep));
+            string withoutInvitable = Output(() => FacebookUtils.GetFriendsList(false, Keep));
 
+            Assert.Contains(",friends.limit(5000).fields(first_name,middle_name,last_name,name,id,picture.width(100).height(100)),invitable_friends.limit(5000).fields(", withInvitable);
+            Assert.DoesNotContain("invitable_friends", withoutInvitable);
             Assert.Contains("\"friends\":{\"data\":[]},\"invitable_friends\":{\"data\":[]}", answers[0]);
             Assert.DoesNotContain("invitable_friends", answers[1]);
         }
