@@ -222,7 +222,7 @@ namespace SelbeRix.Facebook
                 filters = new List<object>() { "app_non_users" };
             }
 
-            var appReuqestCallback = new FacebookDelegate<IAppRequestResult>((IAppRequestResult appRequestResult) =>
+            var appRequestCallback = new FacebookDelegate<IAppRequestResult>((IAppRequestResult appRequestResult) =>
             {
                 Debugger.Log(logTag, "InviteFriends X: " + appRequestResult.RawResult);
 
@@ -236,7 +236,7 @@ namespace SelbeRix.Facebook
 
             SetBusyingTag();
 
-            FB.AppRequest(message, toUsers, filters, null, 0, "", title, appReuqestCallback);
+            FB.AppRequest(message, toUsers, filters, null, 0, "", title, appRequestCallback);
         }
 
         public static void AskForObject(string title, string message, string[] userIds, string objectId, FacebookDelegate<IAppRequestResult> callback = null)
@@ -258,7 +258,7 @@ namespace SelbeRix.Facebook
                 filters = new List<object>() { "app_users" };
             }
 
-            var appReuqestCallback = new FacebookDelegate<IAppRequestResult>((IAppRequestResult appRequestResult) =>
+            var appRequestCallback = new FacebookDelegate<IAppRequestResult>((IAppRequestResult appRequestResult) =>
             {
                 Debugger.Log(logTag, "AskForObject X: " + appRequestResult.RawResult);
 
@@ -274,11 +274,11 @@ namespace SelbeRix.Facebook
 
             if (toUsers != null)
             {
-                FB.AppRequest(message, OGActionType.ASKFOR, objectId, toUsers, "", title, appReuqestCallback);
+                FB.AppRequest(message, OGActionType.ASKFOR, objectId, toUsers, "", title, appRequestCallback);
             }
             else
             {
-                FB.AppRequest(message, OGActionType.ASKFOR, objectId, filters, null, null, "", title, appReuqestCallback);
+                FB.AppRequest(message, OGActionType.ASKFOR, objectId, filters, null, null, "", title, appRequestCallback);
             }
         }
 
@@ -301,7 +301,7 @@ namespace SelbeRix.Facebook
                 filters = new List<object>() { "app_users" };
             }
 
-            var appReuqestCallback = new FacebookDelegate<IAppRequestResult>((IAppRequestResult appRequestResult) =>
+            var appRequestCallback = new FacebookDelegate<IAppRequestResult>((IAppRequestResult appRequestResult) =>
             {
                 Debugger.Log(logTag, "SendObject X: " + appRequestResult.RawResult);
 
@@ -317,11 +317,11 @@ namespace SelbeRix.Facebook
 
             if (toUsers != null)
             {
-                FB.AppRequest(message, OGActionType.SEND, objectId, toUsers, "", title, appReuqestCallback);
+                FB.AppRequest(message, OGActionType.SEND, objectId, toUsers, "", title, appRequestCallback);
             }
             else
             {
-                FB.AppRequest(message, OGActionType.SEND, objectId, filters, null, null, "", title, appReuqestCallback);
+                FB.AppRequest(message, OGActionType.SEND, objectId, filters, null, null, "", title, appRequestCallback);
             }
         }
 
