@@ -399,7 +399,7 @@ namespace SelbeRix.Facebook
 
             SetBusyingTag();
 
-            var graphCallback = new FacebookDelegate<IShareResult>((IShareResult shareResult) =>
+            var shareCallback = new FacebookDelegate<IShareResult>((IShareResult shareResult) =>
             {
                 ClearBusyingTags();
 
@@ -413,7 +413,7 @@ namespace SelbeRix.Facebook
 
             // new Uri throws on a null or malformed link. A null picUrl is passed as a null Uri
             // rather than converted.
-            FB.ShareLink(new System.Uri(link), title, description, picUrl == null ? null : new System.Uri(picUrl), graphCallback);
+            FB.ShareLink(new System.Uri(link), title, description, picUrl == null ? null : new System.Uri(picUrl), shareCallback);
         }
 
         public static void LogLevelEnd(string levelInfo)
